@@ -1,0 +1,60 @@
+using System;
+using MediaBridge.Plugin;
+using System.Collections;
+using iTunesLib;
+
+namespace com.Jallalia.MediaBridge.Plugin.iTunes
+{
+	/// <summary>
+	///		Playlist
+	/// </summary>
+	public partial class PluginPlaylist :  IMBPlaylist
+	{
+		private IITPlaylist	playlist;
+		private PluginInstance parent;
+		private IMBItem[] items;
+		
+		public PluginPlaylist(PluginInstance parent, ArrayList al)
+		{
+			this.parent=parent;
+			// The array is typed ITMediaItem, so CopyTo throws unless every list element is one.
+			items = new ITMediaItem[al.Count];
+			al.CopyTo(items);
+		}
+
+		public PluginPlaylist(PluginInstance parent, IITPlaylist playlist)
+		{
+			this.playlist=playlist;
+			this.parent=parent;
+		}
+
+		public IMBItem[] Items
+		{
+			get
+			{
+				// Tracks are read once, on first access, and cached; an ArrayList-built playlist
+				// never queries a playlist.
+				if(items==null && playlist!=null)
+				{
+					IITTrackCollection tc = playlist.Tracks;
+					int cnt = tc.Count;
+					items = new ITMediaItem[cnt];
+					// get_ItemByPlayOrder is 1-based, so index i reads track i+1.
+					for(int i =0;i<cnt;i++)
+						items[i] = new ITMediaItem(tc.get_ItemByPlayOrder(i+1));
+				}
+				return items;
+			}
+		}
+
+		public IMBItem this[int index]
+		{
+			get { return Items[index]; }
+		}
+
+		public bool Play(PlayMode mode)
+		{
+			return Play(mode,-1);
+		}
+	}
+}
