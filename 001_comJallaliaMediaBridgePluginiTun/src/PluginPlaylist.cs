@@ -1,5 +1,5 @@
 using System;
-using MediaBridge.Plugin;
+using com.Jallalia.MediaBridge.Plugin;
 using System.Collections;
 using iTunesLib;
 
@@ -8,11 +8,11 @@ namespace com.Jallalia.MediaBridge.Plugin.iTunes
 	/// <summary>
 	///		Playlist
 	/// </summary>
-	public partial class PluginPlaylist :  IMBPlaylist
+	public partial class PluginPlaylist :  MBPlaylist
 	{
 		private IITPlaylist	playlist;
 		private PluginInstance parent;
-		private IMBItem[] items;
+		private MBItem[] items;
 		
 		public PluginPlaylist(PluginInstance parent, ArrayList al)
 		{
@@ -28,7 +28,7 @@ namespace com.Jallalia.MediaBridge.Plugin.iTunes
 			this.parent=parent;
 		}
 
-		public IMBItem[] Items
+		public MBItem[] Items
 		{
 			get
 			{
@@ -47,7 +47,7 @@ namespace com.Jallalia.MediaBridge.Plugin.iTunes
 			}
 		}
 
-		public IMBItem this[int index]
+		public MBItem this[int index]
 		{
 			get { return Items[index]; }
 		}
@@ -55,6 +55,29 @@ namespace com.Jallalia.MediaBridge.Plugin.iTunes
 		public bool Play(PlayMode mode)
 		{
 			return Play(mode,-1);
+		}
+
+		/// <summary>
+		/// iTunes has no play queue, so the tracks go to the user playlist "Queue"; it can only
+		/// append, so AddFirst and AddAfterCurrent append too. Restart empties and plays it.
+		/// </summary>
+		public bool Play(PlayMode mode, int number)
+		{
+			UserPlaylist queue = (UserPlaylist)parent.GetUserPlaylist("Queue",true);
+			if(mode==PlayMode.Restart)
+			{
+				parent.Stop();
+				queue.Remove(new PluginPlaylist(parent,queue.Playlist).Items);
+			}
+
+			MBItem[] tracks = Items;
+			if(number!=-1)
+				tracks = new MBItem[] { tracks[number] };
+			queue.Add(tracks,PlaylistAddPosition.End);
+
+			if(mode==PlayMode.Restart)
+				queue.Playlist.PlayFirstTrack();
+			return true;
 		}
 	}
 }

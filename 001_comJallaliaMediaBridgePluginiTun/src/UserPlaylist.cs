@@ -1,9 +1,9 @@
-using MediaBridge.Plugin;
+using com.Jallalia.MediaBridge.Plugin;
 using iTunesLib;
 
 namespace com.Jallalia.MediaBridge.Plugin.iTunes
 {
-	public class UserPlaylist :IMBUserPlaylist
+	public class UserPlaylist :MBUserPlaylist
 	{
 		IITUserPlaylist playlist;
 
@@ -12,11 +12,34 @@ namespace com.Jallalia.MediaBridge.Plugin.iTunes
 			this.playlist=playlist;
 		}
 
-		public void Remove(IMBItem[] items)
-		{}
+		public IITUserPlaylist Playlist
+		{
+			get
+			{
+				return playlist;
+			}
+		}
+
+		public void Remove(MBItem[] items)
+		{
+			// Tracks are matched by database id, walking back so deletions keep the places ahead.
+			IITTrackCollection tc = playlist.Tracks;
+			for(int i=tc.Count;i>0;i--)
+			{
+				IITTrack track = tc.get_ItemByPlayOrder(i);
+				foreach(ITMediaItem it in items)
+				{
+					if(it.ITunesTrack.TrackDatabaseID==track.TrackDatabaseID)
+					{
+						track.Delete();
+						break;
+					}
+				}
+			}
+		}
 
 
-		#region IMBUserPlaylist Members
+		#region MBUserPlaylist Members
 
 		public string Name
 		{
@@ -30,7 +53,7 @@ namespace com.Jallalia.MediaBridge.Plugin.iTunes
 			}
 		}
 
-		public void Add(IMBItem[] items, PlaylistAddPosition postion)
+		public void Add(MBItem[] items, PlaylistAddPosition postion)
 		{
 			// The foreach cast throws for any item that is not an ITMediaItem.
 			foreach(ITMediaItem it in items)

@@ -14,7 +14,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 		private Playlist cur_playlist;
 		private int stored_volume;
 		private int rating;
-		private IMBItem cur_item;
+		private MBItem cur_item;
 		private ActiveWinamp.MediaItem media;
 		private IntPtr hwndToClose;
 
@@ -22,7 +22,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 		{
 		}
 
-		public IMBItem CurrentItem
+		public MBItem CurrentItem
 		{
 			get
 			{
@@ -37,7 +37,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 				{
 					media = (cur_playlist as IPlaylist)[current];
 
-					// if it is the same song return the same IMBItem
+					// if it is the same song return the same MBItem
 					if( cur_item != null && Convert.ToString((media as IMediaItem).DbIndex).Equals(cur_item.UniqueKey) )
 					{
 						return cur_item;
@@ -102,11 +102,11 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			}
 		}
 
-		protected override IMBItem[] GetItemsToCache()
+		protected override MBItem[] GetItemsToCache()
 		{
 			Array items = (Array)((winamp as IApplication).MediaLibrary as IMediaLibrary).RunQueryArray("");
 
-			IMBItem[] retitems = new IMBItem[items.Length];
+			MBItem[] retitems = new MBItem[items.Length];
 
 			for (int i = 0; i < items.Length; i++)
 			{
@@ -161,7 +161,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			winamp = null;
 		}
 
-		public override IMBInstance CreateInstance()
+		public override MBInstance CreateInstance()
 		{
 			return new PluginInstance(this, winamp);
 		}
@@ -175,7 +175,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 		}
 	}
 
-	internal class MediaItem : IMBItem
+	internal class MediaItem : MBItem
 	{
 		ActiveWinamp.MediaItem media;
 		Plugin plugin;
@@ -327,7 +327,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 	}
 
 
-	public class PluginPlaylist : IMBPlaylist
+	public class PluginPlaylist : MBPlaylist
 	{
 		PluginInstance instance;
 		ActiveWinamp.MediaItem[] mediaItems;
@@ -338,11 +338,11 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			this.mediaItems = mediaItems;
 		}
 
-		public IMBItem[] Items
+		public MBItem[] Items
 		{
 			get
 			{
-				IMBItem[] retitems = new MediaItem[mediaItems.Length];
+				MBItem[] retitems = new MediaItem[mediaItems.Length];
 
 				for (int i = 0; i < retitems.Length; i++)
 				{
@@ -353,7 +353,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			}
 		}
 
-		public IMBItem this[int index]
+		public MBItem this[int index]
 		{
 			get
 			{
@@ -464,7 +464,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			return new string[0];
 		}
 
-		public override IMBPlaylist GetPlaylist(String name)
+		public override MBPlaylist GetPlaylist(String name)
 		{
 			return null;
 		}
@@ -484,12 +484,12 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			return retitems;
 		}
 
-		public override IMBPlaylist GetTracksForAlbum(string album)
+		public override MBPlaylist GetTracksForAlbum(string album)
 		{
 			return new PluginPlaylist(this, ConvertArray((Array)(library as IMediaLibrary).RunQueryArray("Album = \"" + album + "\"")));
 		}
 
-		public override IMBPlaylist GetTracksForArtistAlbum(string artist, string album)
+		public override MBPlaylist GetTracksForArtistAlbum(string artist, string album)
 		{
 			string query = "";
 			
@@ -537,7 +537,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			return new PluginPlaylist(this, newitems);
 		}
 
-		public override IMBPlaylist GetTracksForGenreAlbum(string genre, string album)
+		public override MBPlaylist GetTracksForGenreAlbum(string genre, string album)
 		{
 			string query = "";
 
@@ -582,7 +582,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			return new PluginPlaylist(this, newitems);
 		}
 
-		public override IMBPlaylist GetTracksForGenreArtistAlbum(string genre, string artist, string album)
+		public override MBPlaylist GetTracksForGenreArtistAlbum(string genre, string artist, string album)
 		{
 			string query = "";
 			
@@ -646,7 +646,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			library = (winamp as IApplication).MediaLibrary;
 		}
 
-		public override IMBItem[] SearchLibrary(String query)
+		public override MBItem[] SearchLibrary(String query)
 		{
 			// A leading '?' passes the rest through as a raw library query; otherwise the text is
 			// searched in album, title, genre and artist. An empty string throws on query[0].
@@ -657,7 +657,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 
 			Array items = (Array)(library as IMediaLibrary).RunQueryArray(query);
 
-			IMBItem[] retitems = new IMBItem[items.Length];
+			MBItem[] retitems = new MBItem[items.Length];
 
 			for (int i = 0; i < items.Length; i++)
 			{
@@ -723,7 +723,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			return true;
 		}
 
-		public override IMBItem GetCurrentPlaylistItem(int number)
+		public override MBItem GetCurrentPlaylistItem(int number)
 		{
 			if (number < (cur_playlist as IPlaylist).Count)
 			{
@@ -765,11 +765,11 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			}
 		}
 
-		public override IMBItem[] CurrentPlaylist
+		public override MBItem[] CurrentPlaylist
 		{
 			get
 			{
-				IMBItem[] retitems = new MediaItem[(cur_playlist as IPlaylist).Count];
+				MBItem[] retitems = new MediaItem[(cur_playlist as IPlaylist).Count];
 
 				for (int i = 0; i < (cur_playlist as IPlaylist).Count; i++)
 				{
@@ -780,7 +780,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			}
 		}
 
-		public override IMBItem CurrentItem
+		public override MBItem CurrentItem
 		{
 			get
 			{
@@ -793,7 +793,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			get
 			{
 				
-				IMBItem item = Plugin.CurrentItem;
+				MBItem item = Plugin.CurrentItem;
 				if (item == null)
 					return 0;
 
@@ -803,7 +803,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			}
 			set
 			{
-				IMBItem item = this.Plugin.CurrentItem;
+				MBItem item = this.Plugin.CurrentItem;
 				if (item != null)
 				{
 					// Seeking is skipped while no current item exists.
