@@ -15,7 +15,6 @@ namespace iTunesLib
 	public enum ITPlaylistRepeatMode
 	{
 		ITPlaylistRepeatModeOff,
-		ITPlaylistRepeatModeOne,
 		ITPlaylistRepeatModeAll
 	}
 
