@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Reflection;
 using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
 using Microsoft.MediaCenter.AddIn;
 using Microsoft.MediaCenter.Extensibility;
@@ -108,6 +110,12 @@ namespace Tests
 			Assert.Equal(35, mc.Host.AudioMixer.Volume);
 			mc.Endpoint.Volume = 5;
 			Assert.Equal(5, mc.Endpoint.Volume);
+
+			Thread past = new Thread(delegate() { mc.Endpoint.Volume = 80; mc.Endpoint.Volume = -5; });
+			past.IsBackground = true;
+			past.Start();
+			Assert.True(past.Join(5000));
+			Assert.Equal(0, mc.Host.AudioMixer.Volume);
 		}
 
 		[Fact]
@@ -130,6 +138,9 @@ namespace Tests
 			finally
 			{
 				// Published again for the tests that follow.
+				TcpChannel channel = (TcpChannel)mc.Field("channel").GetValue(mc.AddIn);
+				ChannelServices.RegisterChannel(channel);
+				channel.StartListening(null);
 				RemotingServices.Marshal((MarshalByRefObject)mc.Field("handler").GetValue(mc.AddIn), mc.Uri);
 			}
 		}

@@ -200,6 +200,9 @@ namespace Tests
 			song.Rating = 4;
 			Assert.Equal(4, ((IMediaItem)Player.Playlist[1]).Rating);
 			Assert.Equal(4, winamp.CurrentItem.Rating);
+			dawn.Rating = 2;
+			Assert.Equal(2, dawn.Rating);
+			Assert.Equal(4, winamp.CurrentItem.Rating);
 		}
 
 		[Fact]

@@ -242,7 +242,10 @@ namespace com.Jallalia.NetworkShared {
 						client = ClientConnected(this, socket);
 						if (client != null)
 						{
-							clients.Add(client);
+							lock(clients)
+							{
+								clients.Add(client);
+							}
 							client.Start();
 						}
 						else

@@ -27,7 +27,8 @@ namespace com.Jallalia.MediaBridge.Plugin.WXPMCE
 
         void IAddInModule.Uninitialize()
         {
-            RemotingServices.Disconnect(handler);
+            if (handler != null) RemotingServices.Disconnect(handler);
+            if (channel != null) ChannelServices.UnregisterChannel(channel);
         }
 
         #endregion
@@ -121,6 +122,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WXPMCE
                         while (mixer.Volume < value)
                         {
                             mixer.VolumeUp();
+                            if (mixer.Volume == current) break;
                             current = mixer.Volume;
                         }
                     }
@@ -129,6 +131,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WXPMCE
                         while (mixer.Volume > value)
                         {
                             mixer.VolumeDown();
+                            if (mixer.Volume == current) break;
                             current = mixer.Volume;
                         }
                     }

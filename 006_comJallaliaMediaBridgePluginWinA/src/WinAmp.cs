@@ -76,7 +76,8 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			set
 			{
 				rating = value;
-				(media as IMediaItem).Rating = (byte)value;
+				if(media != null)
+					(media as IMediaItem).Rating = (byte)value;
 			}
 		}
 
@@ -90,9 +91,10 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 			{
 				if(value)
 				{
-					// The volume is saved before zeroing so unmuting can restore it; unmuting
-					// without a prior mute restores the initial value 0.
-					stored_volume = (winamp as IApplication).Volume;
+					// The volume is saved before zeroing, unless already muted, so unmuting can
+					// restore it; unmuting without a prior mute restores the initial value 0.
+					if(!this.Mute)
+						stored_volume = (winamp as IApplication).Volume;
 					(winamp as IApplication).Volume = 0;
 				}
 				else
@@ -246,13 +248,11 @@ namespace com.Jallalia.MediaBridge.Plugin.WinAmp
 		{
 			get
 			{
-				return plugin.Rating;
+				return (this.media as IMediaItem).Rating;
 			}
 			set
 			{
-				// Rating goes through the plugin, so it reads and writes the current track's
-				// rating whichever item it is called on.
-				plugin.Rating = value;
+				(this.media as IMediaItem).Rating = (byte)value;
 			}
 		}
 
