@@ -8,7 +8,7 @@ namespace com.Jallalia.MediaBridge.Plugin.iTunes
 	/// <summary>
 	///		Playlist
 	/// </summary>
-	public partial class PluginPlaylist :  MBPlaylist
+	public class PluginPlaylist :  MBPlaylist
 	{
 		private IITPlaylist	playlist;
 		private PluginInstance parent;

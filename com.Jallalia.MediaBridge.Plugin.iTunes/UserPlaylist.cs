@@ -53,14 +53,14 @@ namespace com.Jallalia.MediaBridge.Plugin.iTunes
 			}
 		}
 
-		public void Add(MBItem[] items, PlaylistAddPosition postion)
+		public void Add(MBItem[] items, PlaylistAddPosition position)
 		{
 			// The foreach cast throws for any item that is not an ITMediaItem.
 			foreach(ITMediaItem it in items)
 			{
 				// AddTrack takes its argument by ref as object, so the track goes through a local.
-				object b = it.ITunesTrack;
-				playlist.AddTrack(ref b);
+				object track = it.ITunesTrack;
+				playlist.AddTrack(ref track);
 			}
 		}
 

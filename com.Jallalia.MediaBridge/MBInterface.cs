@@ -111,7 +111,7 @@ namespace com.Jallalia.MediaBridge.Plugin
 
     public interface MBUserPlaylist
     {
-        void Add(MBItem[] items, PlaylistAddPosition postion);
+        void Add(MBItem[] items, PlaylistAddPosition position);
         void Remove(MBItem[] items);
         string Name { get; set; }
     }

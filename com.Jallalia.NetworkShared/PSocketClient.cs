@@ -137,12 +137,12 @@ namespace com.Jallalia.NetworkShared {
 				}
 				// PollInterval is milliseconds and Poll takes microseconds; the default 1000 gives
 				// a one-second poll.
-				int _ptimeout = pollInterval * 1000;
+				int pollMicroseconds = pollInterval * 1000;
 				while (server.Running && client.Connected)
 				{
 					try
 					{
-						if (client.Poll(_ptimeout, SelectMode.SelectRead))
+						if (client.Poll(pollMicroseconds, SelectMode.SelectRead))
 						{
 							// A readable socket with no data means the peer closed, so this throws
 							// to leave the loop.
