@@ -42,7 +42,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WXPMCE
             {
                 int portStart = 25001;
                 int portEnd = 30000;
-                string uri = "localhost";
+                string uri;
                 int i;
                 for (i = portStart; i <= portEnd; i++)
                 {
@@ -110,8 +110,7 @@ namespace com.Jallalia.MediaBridge.Plugin.WXPMCE
             {
                 get
                 {
-                    AudioMixer mixer = mcHost.AudioMixer;
-                    return mixer.Volume;
+                    return mcHost.AudioMixer.Volume;
                 }
                 set
                 {
@@ -166,8 +165,8 @@ namespace com.Jallalia.MediaBridge.Plugin.WXPMCE
                         }
                         foreach(string f in filelist)
                         {
-                            string fwl = f.Replace("\\","\\\\");
-                            mcHost.HostControl.PlayMedia((Microsoft.MediaCenter.Extensibility.MediaType)type, fwl, add);
+                            string escaped = f.Replace("\\","\\\\");
+                            mcHost.HostControl.PlayMedia((Microsoft.MediaCenter.Extensibility.MediaType)type, escaped, add);
                             add = true;
                             ret++;
                         }

@@ -233,7 +233,6 @@ namespace com.Jallalia.NetworkShared {
 				if (listener.Poll(1000000, SelectMode.SelectRead))
 				{
 					Socket socket = listener.Accept();
-					string ClientAddress = string.Format("{0}:{1}",IPAddress.Parse(((IPEndPoint)socket.RemoteEndPoint).Address.ToString()), ((IPEndPoint)socket.RemoteEndPoint).Port);
 					PSocketClient client = null;
 					try
 					{
